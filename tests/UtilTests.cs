@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 
@@ -74,6 +75,36 @@ namespace SmtpSendMail
 				Util.ShowError(exc, lead);
 			timer.Dispose();
 			Assert.Equal(new[] { "Error", expected }, box);
+		}
+
+		[DllImport("User32")]
+		private static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
+
+		[DllImport("User32")]
+		private static extern int EnableMenuItem(IntPtr hMenu, IntPtr hMenuItem, int nEnable);
+
+		/// <summary>
+		/// Enables the form's Close item through the stand-in and gives back whether it was greyed.
+		/// </summary>
+		private static bool WasGreyed(Form form)
+		{
+			return EnableMenuItem(GetSystemMenu(form.Handle, false), (IntPtr)0xF060, 0) == 1;
+		}
+
+		[Fact]
+		public void CloseButtonStaysGreyedAcrossResizes()
+		{
+			using (Form form = new Form { Name = "Test.CloseButton" })
+			{
+				Util.EnableCloseButton(form, false);
+				Assert.True(WasGreyed(form));
+				form.Width += 10;
+				Assert.True(WasGreyed(form));
+
+				Util.EnableCloseButton(form, true);
+				form.Width += 10;
+				Assert.False(WasGreyed(form));
+			}
 		}
 	}
 }
