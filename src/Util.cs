@@ -22,8 +22,8 @@ namespace SmtpSendMail
 			{
 				// CreateSubKey opens the key, creating it when absent; any failure, such as an
 				// unsupported value type, is silently dropped.
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient");
-				key.SetValue(keyName, value);
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient"))
+					key.SetValue(keyName, value);
 			}
 			catch
 			{
@@ -42,8 +42,8 @@ namespace SmtpSendMail
 			{
 				// Opening via CreateSubKey means a read also creates the key when it does not
 				// exist yet.
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient");
-				return key.GetValue(keyName, defaultValue);
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient"))
+					return key.GetValue(keyName, defaultValue);
 			}
 			catch
 			{
@@ -71,10 +71,10 @@ namespace SmtpSendMail
 		{
 			try
 			{
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient");
 				// The stored value is read back as text and parsed, so a missing value parses the
 				// default, and any non-numeric or out-of-range value falls through to the default.
-				return int.Parse(key.GetValue(keyName, defaultValue).ToString());
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient"))
+					return int.Parse(key.GetValue(keyName, defaultValue).ToString());
 			}
 			catch
 			{
@@ -92,10 +92,10 @@ namespace SmtpSendMail
 		{
 			try
 			{
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient");
 				// Same as the int version but with a long range, e.g. 5000000000 parses here yet
 				// would fall back to the default there.
-				return long.Parse(key.GetValue(keyName, defaultValue).ToString());
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\NorraTix\\Samples\\SmtpClient"))
+					return long.Parse(key.GetValue(keyName, defaultValue).ToString());
 			}
 			catch
 			{
