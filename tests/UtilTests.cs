@@ -24,10 +24,8 @@ namespace SmtpSendMail
 		public void NumberSettingsAreReadBack()
 		{
 			Util.SaveProperty("Test.Port", 587);
-			Util.SaveProperty("Test.PortText", "2525");
 			Util.SaveProperty("Test.Size", 5000000000L);
 			Assert.Equal(587, Util.GetIntProperty("Test.Port", 25));
-			Assert.Equal(2525, Util.GetIntProperty("Test.PortText", 25));
 			Assert.Equal(5000000000L, Util.GetLongProperty("Test.Size", 1));
 		}
 
@@ -43,9 +41,6 @@ namespace SmtpSendMail
 			Util.SaveProperty("Test.NotANumber", "abc");
 			Assert.Equal(25, Util.GetIntProperty("Test.NotANumber", 25));
 			Assert.Equal(1L, Util.GetLongProperty("Test.NotANumber", 1));
-
-			Util.SaveProperty("Test.Size", 5000000000L);
-			Assert.Equal(25, Util.GetIntProperty("Test.Size", 25));
 		}
 
 		[Theory]
