@@ -154,7 +154,7 @@ namespace SmtpSendMail
 		private static extern IntPtr GetMenuItemID(IntPtr hMenu, int nPos);
 
 		[DllImport("User32")]
-		private static extern int GetMenuItemCount(IntPtr hWnd);
+		private static extern int GetMenuItemCount(IntPtr hMenu);
 
 		private static void EnableCloseButtonInt(Form form, bool enable)
 		{
